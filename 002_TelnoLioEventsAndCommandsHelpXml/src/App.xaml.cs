@@ -18,7 +18,7 @@ namespace TelnoLio.EventsAndCommandsHelp.Xml
             StartupEventArgs e)
         {
             base.OnStartup(e);
-            Startup.Run(new DevInfoXmlService());
+            Base.Startup.Run(new DevInfoXmlService());
         }
     }
 }

@@ -68,9 +68,9 @@ namespace OPCUASrvDriver
 			try {
                 var sp = dev.SpecificParams as IBSpecificParams;
 
-                var portHttps = sp.ReadInt("", 62563);
-				var portOpcTcp = sp.ReadInt("", 62561);
-				var treeMode = (TagsMode)(sp.ReadInt(Consts.TagRecord.TreeMode, (int)TagsMode.Flat) == (int)TagsMode.Flat ? TagsMode.Flat : TagsMode.DeviceGroup);
+                var portHttps = sp.ReadInt(Consts.TagRecord.PortHttps, 62563);
+				var portOpcTcp = sp.ReadInt(Consts.TagRecord.PortOpcTcp, 62561);
+				var treeMode = (TagsMode)(sp.ReadInt(Consts.TagRecord.TreeMode, (int)TagsMode.ByConnection) == (int)TagsMode.ByConnection ? TagsMode.ByConnection : TagsMode.ByTypeDevices);
 				var cert = Convert.FromBase64String(sp.ReadStr(Consts.TagRecord.CertificateOpcUa, string.Empty));
 				var password = sp.ReadStr(Consts.TagRecord.PasswordCertificate, string.Empty);
 				var isEnabled = sp.ReadBool(Consts.TagRecord.IsEnabled, false);

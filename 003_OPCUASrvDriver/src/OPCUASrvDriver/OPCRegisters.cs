@@ -240,7 +240,7 @@ namespace OPCUASrvDriver
                 // Removes the whole Implemented Categories key for the type being unregistered.
                 // Errors such as a missing key are ignored, so unregistration itself does not
                 // fail.
-                Registry.ClassesRoot.DeleteSubKey(@"CLSID\" + t.GUID.ToString("B") + @"\Implemented Categories");
+                Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + t.GUID.ToString("B") + @"\Implemented Categories");
             }
             catch
             { }

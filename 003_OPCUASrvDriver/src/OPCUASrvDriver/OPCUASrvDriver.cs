@@ -4,8 +4,8 @@ namespace OPCUASrvDriver
 
     public enum TagsMode
     {
-        Connect = 0,
-        DeviceType = 1
+        ByConnection = 0,
+        ByTypeDevices = 1
     }
 
     /// <summary>

@@ -236,4 +236,17 @@ namespace OPCUASrvDriver
             return _serverOpc.CheckIfDeviceExists(sdn);
         }
     }
+
+    /// <summary>
+    /// A logged-in operator; GrantedRoleIds holds the operator's role id.
+    /// </summary>
+    internal class OperatorIdentity : UserIdentity, IUserIdentity
+    {
+        public OperatorIdentity(string userName, string password)
+            : base(userName, password)
+        {
+        }
+
+        public new NodeIdCollection GrantedRoleIds { get; set; }
+    }
 }

@@ -128,8 +128,8 @@ namespace OPCUASrvDriver.Configuration
         {
             var sp = _drvSubDevice.SpecificParams as IBSpecificParams;
 
-            _portHttps = sp.ReadInt("", 62563);
-            _portOpcTcp = sp.ReadInt("" , 62561);
+            _portHttps = sp.ReadInt(Consts.TagRecord.PortHttps, 62563);
+            _portOpcTcp = sp.ReadInt(Consts.TagRecord.PortOpcTcp, 62561);
             _certificateOpcUaServer = Convert.FromBase64String(sp.ReadStr("OPC_UA_CERTIFICATE",string.Empty));
             _treeMode = sp.ReadInt("OPC_TAG_TREE_MODE", 0) == 0 ? TagsMode.ByConnection : TagsMode.ByTypeDevices;
             _password = sp.ReadStr("OPC_UA_PASSWORDCERTIFICATE", string.Empty);

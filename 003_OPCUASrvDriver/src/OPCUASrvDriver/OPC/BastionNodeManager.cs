@@ -29,8 +29,8 @@ namespace OPCUASrvDriver.OPC
             _controlDeviceAsync = controlDeviceAsync;
             NamespaceUris = new List<string>
             {
-                $"http://opcua.example/ikdua/",
-                $"http://opcua.example/ikdua//Instance"
+                $"http://alarm-systems.example/ikdua/",
+                $"http://alarm-systems.example/ikdua//Instance"
             };
 
             _namespaceIndex = Server.NamespaceUris.GetIndexOrAppend(NamespaceUris.ElementAt(1));
@@ -186,8 +186,8 @@ namespace OPCUASrvDriver.OPC
 
                 if (typesGroupMap.TryGetValue(child.DevType, out var childsRoot))
                 {
-                    CreateDeviceNode(childsRoot, child, false);
                     AddDeviceByType(parentNode, child, devTypeMap, typesGroupMap, token);
+                    CreateDeviceNode(childsRoot, child, false);
                     continue;
                 }
 

@@ -1,0 +1,6 @@
+namespace TelnoLio.EventsAndCommandsHelp.Base.Model
+{
+    public abstract class ConnectionContextBase : IConnectionContext
+    {
+    }
+}
