@@ -101,10 +101,10 @@ namespace BastionHost
 	public class DeviceManager : IBDeviceManager, IBDevicesStateNotifier
 	{
 		private readonly List<Device> _devices = new List<Device>();
-		private readonly List<_IBDevicesStateNotifier> _subscribers = new List<_IBDevicesStateNotifier>();
 
 		public List<(int Sdn, int Action)> Commands { get; } = new List<(int, int)>();
 		public List<IBSubDevice> Saved { get; } = new List<IBSubDevice>();
+		public List<_IBDevicesStateNotifier> Subscribers { get; } = new List<_IBDevicesStateNotifier>();
 
 		public Device Add(int sdn, int driverId, int devType, string name, Device parent = null) {
 			var device = new Device { SDN = sdn, DeviceNo = sdn, DRIVERID = driverId, DevType = devType, Name = name, Parent = parent };
@@ -127,26 +127,26 @@ namespace BastionHost
 			Console.WriteLine($"Команда {aAction} устройству [{aSdn}] {GetSubDeviceBySdn(aSdn)?.Name}");
 		}
 
-		public void Subscribe(_IBDevicesStateNotifier aSubscriber) => _subscribers.Add(aSubscriber);
+		public void Subscribe(_IBDevicesStateNotifier aSubscriber) => Subscribers.Add(aSubscriber);
 
 		public void SetState(int sdn, int code) {
 			var device = _devices.First(d => d.SDN == sdn);
 			device.State = code;
 			var state = new State { Code = code, Id = (ushort)code, Time = DateTime.Now };
 			Console.WriteLine($"Состояние устройства [{sdn}] {device.Name}: {code}");
-			_subscribers.ForEach(s => s.OnState(device, state));
+			Subscribers.ForEach(s => s.OnState(device, state));
 		}
 	}
 
 	public class EventManager : IBEventSubCore
 	{
-		private readonly List<_IBEventSubCore> _subscribers = new List<_IBEventSubCore>();
+		public List<_IBEventSubCore> Subscribers { get; } = new List<_IBEventSubCore>();
 
-		public void Subscribe(_IBEventSubCore aSubscriber) => _subscribers.Add(aSubscriber);
+		public void Subscribe(_IBEventSubCore aSubscriber) => Subscribers.Add(aSubscriber);
 
 		public void Raise(IBMsgRecord aEvent) {
 			Console.WriteLine($"Событие {aEvent.Code} устройства [{aEvent.SDN}]: {(aEvent as IBMsgInfo)?.PreparedText}");
-			_subscribers.ForEach(s => s.OnNewEvent(aEvent));
+			Subscribers.ForEach(s => s.OnNewEvent(aEvent));
 		}
 	}
 
@@ -155,22 +155,22 @@ namespace BastionHost
 	/// </summary>
 	public class LicenseManager : IBLicenseManager
 	{
-		private readonly Dictionary<uint, List<uint>> _lists = new Dictionary<uint, List<uint>>();
+		private uint _lastId;
 
-		public IEnumerable<uint> Modules => _lists.Keys.ToList();
+		public Dictionary<uint, List<uint>> Lists { get; } = new Dictionary<uint, List<uint>>();
 
 		public uint RegisterModule(uint aModuleCID, uint aPort) {
-			var id = (uint)_lists.Count + 1;
-			_lists[id] = new List<uint>();
+			var id = ++_lastId;
+			Lists[id] = new List<uint>();
 			return id;
 		}
 
-		public void UnRegisterModule(uint aEntitiesListId) => _lists.Remove(aEntitiesListId);
-		public void ClearEntitiesList(uint aEntitiesListId) => _lists[aEntitiesListId].Clear();
-		public void AddEntitiyToList(uint aEntitiesListId, uint aEntityId) => _lists[aEntitiesListId].Add(aEntityId);
+		public void UnRegisterModule(uint aEntitiesListId) => Lists.Remove(aEntitiesListId);
+		public void ClearEntitiesList(uint aEntitiesListId) => Lists[aEntitiesListId].Clear();
+		public void AddEntitiyToList(uint aEntitiesListId, uint aEntityId) => Lists[aEntitiesListId].Add(aEntityId);
 
 		public void GetLicense(uint aEntitiesListId) {
-			Console.WriteLine($"Лицензия на {_lists[aEntitiesListId].Count} объект(ов) не выдана: сервер лицензий недоступен");
+			Console.WriteLine($"Лицензия на {Lists[aEntitiesListId].Count} объект(ов) не выдана: сервер лицензий недоступен");
 		}
 
 		public int GetLimit(uint aEntitiesListId) => 0;

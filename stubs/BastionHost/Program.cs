@@ -36,7 +36,7 @@ namespace BastionHost
 			Device = (IBCustomDevice)DeviceClass.CreateInst(0, 0);
 			Net = DeviceClass.CreateClient(0, 0);
 
-			foreach (var listId in Core.Licenses.Modules) {
+			foreach (var listId in Core.Licenses.Lists.Keys.ToList()) {
 				Device.UpdateLicenseLimit(listId);
 				Device.ReceiveLimit(listId, Core.Licenses.GetLimit(listId));
 			}

@@ -44,7 +44,9 @@ namespace Jaldevan.Bastion.Com
 		IBSubDevice ParentDevice { get; }
 		object Childs { get; }
 		object SpecificParams { get; }
+#pragma warning disable CS0465 // the host's own name for releasing a device
 		void Finalize();
+#pragma warning restore CS0465
 	}
 
 	public interface IBState
