@@ -17,14 +17,14 @@ namespace OPCUASrvDriver.UI
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = false;
 			MinimizeBox = false;
-			ClientSize = new Size(360, 110);
+			ClientSize = new Size(440, 110);
 
-			_passwordBox = new WatermarkTextBox { WaterMark = Resources.EnterPasswordForCertificate, Location = new Point(12, 36), Width = 336 };
+			_passwordBox = new WatermarkTextBox { WaterMark = Resources.EnterPasswordForCertificate, Location = new Point(12, 36), Width = 416 };
 			// Подсказка видна открытым текстом, пароль скрыт
 			_passwordBox.TextChanged += (s, e) => _passwordBox.PasswordChar = _passwordBox.Text == _passwordBox.WaterMark ? '\0' : '*';
 
-			var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(192, 72) };
-			var cancel = new Button { Text = Resources.UndoChanges, DialogResult = DialogResult.Cancel, Location = new Point(273, 72) };
+			var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(272, 72) };
+			var cancel = new Button { Text = Resources.UndoChanges, DialogResult = DialogResult.Cancel, Location = new Point(353, 72) };
 			AcceptButton = ok;
 			CancelButton = cancel;
 
