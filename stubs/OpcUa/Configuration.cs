@@ -12,10 +12,6 @@ namespace Opc.Ua
 {
     public class ApplicationConfiguration
     {
-        public string ApplicationName { get; set; }
-
-        public string ApplicationUri { get; set; }
-
         public SecurityConfiguration SecurityConfiguration { get; set; } = new SecurityConfiguration();
 
         public ServerConfiguration ServerConfiguration { get; set; } = new ServerConfiguration();
@@ -33,11 +29,7 @@ namespace Opc.Ua
 
     public class CertificateIdentifier
     {
-        public string StoreType { get; set; }
-
         public string StorePath { get; set; }
-
-        public string SubjectName { get; set; }
 
         public X509Certificate2 Certificate { get; set; }
 
@@ -86,8 +78,8 @@ namespace Opc.Ua.Configuration
         public ServerBase Server { get; private set; }
 
         /// <summary>
-        /// Reads the application's name and uri, its certificate's store, and the server's base
-        /// addresses from a file in the SDK's configuration schema.
+        /// Reads the certificate store's path and the server's base addresses from a file in the
+        /// SDK's configuration schema.
         /// </summary>
         public Task<ApplicationConfiguration> LoadApplicationConfiguration(string filePath, bool silent)
         {
@@ -95,14 +87,8 @@ namespace Opc.Ua.Configuration
             var certificate = root.Element(Schema + "SecurityConfiguration")?.Element(Schema + "ApplicationCertificate");
             var baseAddresses = root.Element(Schema + "ServerConfiguration")?.Element(Schema + "BaseAddresses")?.Elements().Select(e => e.Value);
 
-            var configuration = new ApplicationConfiguration
-            {
-                ApplicationName = (string)root.Element(Schema + "ApplicationName"),
-                ApplicationUri = (string)root.Element(Schema + "ApplicationUri")
-            };
-            configuration.SecurityConfiguration.ApplicationCertificate.StoreType = (string)certificate?.Element(Schema + "StoreType");
+            var configuration = new ApplicationConfiguration();
             configuration.SecurityConfiguration.ApplicationCertificate.StorePath = Environment.ExpandEnvironmentVariables((string)certificate?.Element(Schema + "StorePath") ?? "");
-            configuration.SecurityConfiguration.ApplicationCertificate.SubjectName = (string)certificate?.Element(Schema + "SubjectName");
             configuration.ServerConfiguration.BaseAddresses.AddRange(baseAddresses ?? Enumerable.Empty<string>());
 
             ApplicationConfiguration = configuration;

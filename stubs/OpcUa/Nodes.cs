@@ -91,8 +91,6 @@ namespace Opc.Ua
 
         public QualifiedName BrowseName { get; set; }
 
-        public LocalizedText DisplayName { get; set; }
-
         public NodeId TypeDefinitionId { get; set; }
 
         public NodeStateChangeMasks ChangeMasks { get; set; }
@@ -113,7 +111,6 @@ namespace Opc.Ua
         {
             Initialize(context);
             BrowseName = browseName ?? BrowseName;
-            DisplayName = displayName ?? new LocalizedText(BrowseName?.Name);
             NodeId = nodeId ?? (assignNodeIds ? context.NodeIdFactory.New(context, this) : null);
             if (assignNodeIds)
             {
@@ -159,7 +156,6 @@ namespace Opc.Ua
                 if (child != null)
                 {
                     child.BrowseName = typeChild.BrowseName;
-                    child.DisplayName = typeChild.DisplayName;
                 }
             }
         }
@@ -327,7 +323,6 @@ namespace Opc.Ua
 
                     node.NodeId = new NodeId(id, ns);
                     node.BrowseName = new QualifiedName(fields[2], ns);
-                    node.DisplayName = new LocalizedText(fields[2]);
                     nodes[id] = node;
                 }
             }

@@ -41,19 +41,27 @@ namespace Opc.Ua.Server
             OnServerStarting(configuration);
 
             var server = new ServerInternal();
-            foreach (var port in GetEndpoints().Select(address => new Uri(address).Port))
+            try
             {
-                if (!Listeners.TryAdd(port, server))
+                foreach (var port in GetEndpoints().Select(address => new Uri(address).Port))
                 {
-                    Stop();
-                    throw new AddressAlreadyInUseException($"Порт {port} занят");
+                    if (!Listeners.TryAdd(port, server))
+                    {
+                        throw new AddressAlreadyInUseException($"Порт {port} занят");
+                    }
+                    _ports.Add(port);
                 }
-                _ports.Add(port);
-            }
 
-            server.NodeManager = CreateMasterNodeManager(server, configuration);
-            server.NodeManager.Startup();
-            OnServerStarted(server);
+                server.NodeManager = CreateMasterNodeManager(server, configuration);
+                server.NodeManager.Startup();
+                OnServerStarted(server);
+            }
+            catch
+            {
+                // A server that failed to start listens nowhere.
+                Stop();
+                throw;
+            }
         }
 
         public void Stop()

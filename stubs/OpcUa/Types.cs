@@ -225,8 +225,6 @@ namespace Opc.Ua
 
     public interface IUserIdentity
     {
-        string DisplayName { get; }
-
         NodeIdCollection GrantedRoleIds { get; }
     }
 
@@ -237,15 +235,11 @@ namespace Opc.Ua
         /// </summary>
         public UserIdentity()
         {
-            DisplayName = "Anonymous";
         }
 
         public UserIdentity(string userName, string password)
         {
-            DisplayName = userName;
         }
-
-        public string DisplayName { get; }
 
         public NodeIdCollection GrantedRoleIds { get; } = new NodeIdCollection();
     }
