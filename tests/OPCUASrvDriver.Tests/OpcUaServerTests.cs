@@ -87,6 +87,11 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal(40, door.MsgCode.Value);
             Assert.Equal(3, door.MsgPriority.Value);
             Assert.Equal("Проход", monitored.LastValue.Value);
+            Assert.Equal("Нормальное состояние", door.StateText.Value);
+
+            _core.Events.Raise(new MsgRecord { SDN = 102, Code = 33, PreparedText = "Тревога зоны", State = new State { Code = 4 } });
+            WaitFor(() => door.StateText.Value == "Тревога");
+            Assert.Equal(4, door.State.Value);
 
             var session = _client.SessionManager.ActivateSession(new UserNameIdentityToken { UserName = "operator", DecryptedPassword = "12345" });
             Assert.Equal(new NodeId("7"), session.Identity.GrantedRoleIds.Single());
@@ -119,7 +124,8 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal(3, doors.DeviceTypeId.Value);
             var secondDoor = (DeviceState)Node("Контроллер", "Childs", "Двери", "Childs", "Дверь 2");
             Node("Контроллер", "Childs", "Считыватели", "Childs", "Считыватель");
-            var pcnLoop = (DeviceState)Node("ПЦН", "Childs", "Сервер ПЦН", "Childs", "Охранные шлейфы", "Childs", "Шлейф");
+            var pcnLoop = (DeviceState)Node("ПЦН", "Childs", "Сервер 1", "Childs", "Охранные шлейфы", "Childs", "Шлейф 1");
+            Node("ПЦН", "Childs", "Сервер 2", "Childs", "Охранные шлейфы", "Childs", "Шлейф 2");
 
             Assert.True(_host.Execute("event 103 12 2 Взлом"));
             Assert.True(_host.Execute("state 303 10"));

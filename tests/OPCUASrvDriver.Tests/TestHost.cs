@@ -11,7 +11,7 @@ namespace OPCUASrvDriver.Tests
 {
     /// <summary>
     /// A host core with the driver's device, a controller with a group of two doors and a reader,
-    /// a PCN server with an object and its loop, a device of the restricted driver, and one operator.
+    /// two PCN servers, each with an object and its loop, a device of the restricted driver, and one operator.
     /// </summary>
     internal static class TestHost
     {
@@ -31,9 +31,12 @@ namespace OPCUASrvDriver.Tests
             core.Devices.Add(103, OtherDriverId, 3, "Дверь 2", group);
             core.Devices.Add(104, OtherDriverId, 19, "Считыватель", controller);
             var pcn = core.Devices.Add(300, Consts.PCNSrvDriverID, 26, "ПЦН");
-            var pcnServer = core.Devices.Add(301, Consts.PCNSrvDriverID, 26, "Сервер ПЦН", pcn);
-            var pcnObject = core.Devices.Add(302, Consts.PCNSrvDriverID, 0, "Объект", pcnServer);
-            core.Devices.Add(303, Consts.PCNSrvDriverID, 6, "Шлейф", pcnObject);
+            var pcnServer = core.Devices.Add(301, Consts.PCNSrvDriverID, 26, "Сервер 1", pcn);
+            var pcnObject = core.Devices.Add(302, Consts.PCNSrvDriverID, 0, "Объект 1", pcnServer);
+            core.Devices.Add(303, Consts.PCNSrvDriverID, 6, "Шлейф 1", pcnObject);
+            var secondPcnServer = core.Devices.Add(304, Consts.PCNSrvDriverID, 26, "Сервер 2", pcn);
+            var secondPcnObject = core.Devices.Add(305, Consts.PCNSrvDriverID, 0, "Объект 2", secondPcnServer);
+            core.Devices.Add(306, Consts.PCNSrvDriverID, 6, "Шлейф 2", secondPcnObject);
             var restricted = core.Devices.Add(200, Consts.RestrictedDriverId, 5, Consts.RestrictedDriverName);
             core.Devices.Add(201, Consts.RestrictedDriverId, 8, "Пожарный шлейф", restricted);
             core.Operators.Add("operator", "12345", 7);

@@ -177,7 +177,7 @@ namespace OPCUASrvDriver
 				
 					switch (msg.MessageType) {
 						case MessageType.Event: {
-                            _serverInstance.ApplyEventAsync(msg.SDN, notificationTime, msg.Event.Text, msg, msg.Event, msg.State, msg.Event.Parameters, msg.Event.AdditionalParams);
+                            _serverInstance.ApplyEventAsync(msg.SDN, notificationTime, msg.Event.Text, msg, msg.Event, msg.Event.State, msg.Event.Parameters, msg.Event.AdditionalParams);
 						}
 						break;
 						case MessageType.State: {

@@ -176,6 +176,7 @@ namespace OPCUASrvDriver
                         // above other windows.
                         configurerFrom.TopMost = true;
                         configurerFrom.ShowDialog();                        
+                        configurerFrom.Dispose();
                     }
                 }
                 finally

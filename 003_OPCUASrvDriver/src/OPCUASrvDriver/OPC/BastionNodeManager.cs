@@ -227,6 +227,7 @@ namespace OPCUASrvDriver.OPC
                 {
                     var child = childs[i] as IBSubDevice;
                     var pcnNode = CreateDeviceNode(parentNode, child, true);
+                    typesGroupMap.Clear();
 
                     var pcnChilds = child.Childs as IBUnknownList;
 
