@@ -73,7 +73,7 @@ namespace BastionHost
 		public int PassType { get; set; }
 	}
 
-	public class MsgRecord : IBMsgRecord, IBMsgInfo
+	public class EventRecord : IBMsgRecord
 	{
 		public int SDN { get; set; }
 		public DateTime Time { get; set; } = DateTime.Now;
@@ -92,6 +92,10 @@ namespace BastionHost
 		public string UserName { get; set; }
 		public string VPath { get; set; }
 		public IBState State { get; set; }
+	}
+
+	public class MsgRecord : EventRecord, IBMsgInfo
+	{
 		public string PreparedText { get; set; }
 		public int Priority { get; set; }
 		public int MsgType { get; set; }

@@ -33,6 +33,7 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal(new List<uint> { 1 }, licence.Value);
             Assert.Null(TestHost.Field<OpcUaServer>(host.Device, "_serverInstance"));
             Assert.Throws<EndpointNotFoundException>(() => ServerBase.Connect("opc.tcp://localhost:48101/" + Consts.OPCProgID));
+            Assert.Equal(-1, new OPCDeviceClass { Core = new Core() }.GetDeviceNoForMenu());
 
             Assert.False(host.Execute("quit"));
             Assert.Empty(core.Licenses.Lists);
@@ -83,8 +84,10 @@ namespace OPCUASrvDriver.Tests
                 State = new State { Code = 40, Id = 9, Time = time }
             });
             core.Devices.SetState(103, 4);
+            core.Events.Raise(new EventRecord { SDN = 104, Code = 7 });
+            connection.OnState(core.Devices.GetSubDeviceBySdn(103), null);
 
-            Assert.Equal(2, messages.Count);
+            Assert.Equal(4, messages.Count);
             var message = messages[0];
             Assert.Equal(MessageType.Event, message.MessageType);
             Assert.Equal(102, message.SDN);
@@ -100,6 +103,11 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal(103, messages[1].SDN);
             Assert.Equal(4, messages[1].State.Code);
             Assert.Null(messages[1].Event);
+
+            Assert.Equal(7, messages[2].Event.Code);
+            Assert.Null(messages[2].Event.Text);
+            Assert.Null(messages[2].EventPriority);
+            Assert.Null(messages[3].State);
         }
 
         [Fact]

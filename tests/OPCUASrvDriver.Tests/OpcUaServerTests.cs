@@ -78,8 +78,10 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal(101, door.ParentId.Value);
             Assert.Equal("Нормальное состояние", door.StateText.Value);
             var monitored = new MonitoredItem(1, door.MsgText.NodeId);
+            var secondMonitored = new MonitoredItem(2, door.MsgText.NodeId);
             var nodeManager = _client.NodeManager.NodeManagers.Single();
             nodeManager.MonitoredItems[monitored.Id] = monitored;
+            nodeManager.MonitoredItems[secondMonitored.Id] = secondMonitored;
 
             Assert.True(_host.Execute("event 102 40 3 Проход"));
             WaitFor(() => door.AdditionalParams.Value != null);
@@ -87,6 +89,7 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal(40, door.MsgCode.Value);
             Assert.Equal(3, door.MsgPriority.Value);
             Assert.Equal("Проход", monitored.LastValue.Value);
+            Assert.Equal("Проход", secondMonitored.LastValue.Value);
             Assert.Equal("Нормальное состояние", door.StateText.Value);
 
             _core.Events.Raise(new MsgRecord { SDN = 102, Code = 33, PreparedText = "Тревога зоны", State = new State { Code = 4 } });
@@ -130,6 +133,9 @@ namespace OPCUASrvDriver.Tests
             Assert.True(_host.Execute("event 103 12 2 Взлом"));
             Assert.True(_host.Execute("state 303 10"));
             WaitFor(() => secondDoor.MsgText.Value == "Взлом" && pcnLoop.StateText.Value == "Взлом");
+
+            var groupEvent = new BastionMessage { SDN = 101, Event = new DeviceEvent { Code = 12 } };
+            await _server.ApplyEventAsync(101, DateTime.Now, "Взлом", groupEvent, groupEvent.Event, null, "", "");
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
 using BastionHost;
 using OPCUASrvDriver.Configuration;
+using OPCUASrvDriver.UI.Common;
 using OPCUASrvDriver.UI.ViewModel;
 using Xunit;
 
@@ -50,6 +52,30 @@ namespace OPCUASrvDriver.Tests
             Assert.Equal("O=TelnoLio", window.Publisher);
             Assert.Equal("CN=BastionOpcUaServer,", window.Subject);
             Assert.Equal($"От{certificate.NotBefore}До{certificate.NotAfter}", window.ValidityPeriod);
+        }
+
+        [Fact]
+        public void TheWatermarkBoxKeepsTypedTextAndShowsItsWatermarkOnlyWhenLeftEmpty()
+        {
+            using (var form = new Form())
+            {
+                var box = new WatermarkTextBox { WaterMark = "Пароль" };
+                var button = new Button();
+                form.Controls.AddRange(new Control[] { box, button });
+                form.Show();
+
+                box.Focus();
+                box.Text = "secret";
+                button.Focus();
+                box.Focus();
+                Assert.Equal("secret", box.Text);
+                box.Text = string.Empty;
+                Assert.Equal(string.Empty, box.Text);
+                button.Focus();
+                Assert.Equal("Пароль", box.Text);
+                box.Focus();
+                Assert.Equal(string.Empty, box.Text);
+            }
         }
     }
 }

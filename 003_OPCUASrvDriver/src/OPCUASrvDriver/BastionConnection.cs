@@ -93,7 +93,7 @@ namespace OPCUASrvDriver {
 					CardNo = aEvent.CardNo,
 					CARDNO3Byte = aEvent.CARDNO3Byte,
 					Code = aEvent.Code,
-					Text = (aEvent as IBMsgInfo).PreparedText,
+					Text = (aEvent as IBMsgInfo)?.PreparedText,
 					DetectedStr = aEvent.DetectedStr,
 					ExtDouble = aEvent.ExtDouble,
 					ExtInt = aEvent.ExtInt,
@@ -116,8 +116,8 @@ namespace OPCUASrvDriver {
 					AdditionalParams = $"detectedstr={aEvent.DetectedStr};extdouble={aEvent.ExtDouble};extint={aEvent.ExtInt};extstr1={aEvent.ExtStr1};extstr2={aEvent.ExtStr2}",
 					Parameters = eventParams
 				},
-				EventPriority = (int)(aEvent as IBMsgInfo).Priority,
-				EventType = (int)(aEvent as IBMsgInfo).MsgType
+				EventPriority = (int?)(aEvent as IBMsgInfo)?.Priority,
+				EventType = (int?)(aEvent as IBMsgInfo)?.MsgType
 			};
 
 			NewMessage?.Invoke(msgEvent);
@@ -145,7 +145,7 @@ namespace OPCUASrvDriver {
 			
 			var stateMessage = new BastionMessage {
 				SDN = aDevice.SDN,
-				Time = aState.Time,
+				Time = (aState != null) ? aState.Time : DateTime.Now,
 				MessageType = MessageType.State,
 				State = (aState != null) ? new DeviceStateEntry {
 					Code = aState.Code,

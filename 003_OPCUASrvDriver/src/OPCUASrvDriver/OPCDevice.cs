@@ -121,21 +121,29 @@ namespace OPCUASrvDriver
 
             if (_isEnabled && OPCHelper.GetThisDriverDevice(_core).IsLicensing) {
 
+				var server = new OpcUaServer(_portHttps, _portOpcTcp, ControlDeviceAsync, VerifyUser);
 				try {
-					this._serverInstance = new OpcUaServer(_portHttps, _portOpcTcp, ControlDeviceAsync, VerifyUser);
-					await this._serverInstance.StartAsync(_certificate, _password);
-					this._serverInstance.LoadDevices(_tagsMode, _core, Consts.DeviceTypePluralNames, this._doneToken.Token);
+					this._serverInstance = server;
+					await server.StartAsync(_certificate, _password);
+					lock (_opcLocker) {
+						if (server != this._serverInstance) {
+							server.Stop();
+							return;
+						}
+						server.LoadDevices(_tagsMode, _core, Consts.DeviceTypePluralNames, this._doneToken.Token);
+					}
 
 					NDebugCommon.OutputDebugEvent(NDebugColor.Green, $"OPC сервер запущен (порт: {_portOpcTcp}, режим: {this._tagsMode})", Consts.DriverCirillicName);
 				}
 				catch (System.ServiceModel.AddressAlreadyInUseException) {
 					NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, $"Ошибка запуска сервера: Используемый порт или порты заняты другими устройствами.");
-					try { this._serverInstance.Stop(); } catch { }
-					this._serverInstance = null;
+					try { server.Stop(); } catch { }
+					Interlocked.CompareExchange(ref this._serverInstance, null, server);
 				}
 				catch (Exception ex) {
 					NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, $"Ошибка инициализации OPC-сервера: " + ex.Message);
-					this._serverInstance = null;
+					try { server.Stop(); } catch { }
+					Interlocked.CompareExchange(ref this._serverInstance, null, server);
 				}
 			}
 		}

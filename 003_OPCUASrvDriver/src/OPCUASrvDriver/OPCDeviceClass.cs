@@ -85,6 +85,7 @@ namespace OPCUASrvDriver
 		}
 
 		public void DestroyClient(int aPort, int aSocket) {
+			_netInstanseList.RemoveAll(netInst => (netInst as OPCNet)?.Port == aPort && (netInst as OPCNet)?.Socket == aSocket);
 		}
 
 		public string GetNetActionListName(int aPort, int aSocket) {
@@ -92,7 +93,7 @@ namespace OPCUASrvDriver
 		}
 
 		public int GetDeviceNoForMenu() {
-			return OPCHelper.GetThisDriverDevice(Core as IBCore).DeviceNo;
+			return OPCHelper.GetThisDriverDevice(Core as IBCore)?.DeviceNo ?? -1;
 		}
 
 		public bool GetIsSingleDriverMenu() {

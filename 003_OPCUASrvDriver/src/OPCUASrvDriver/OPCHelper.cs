@@ -12,7 +12,7 @@ namespace OPCUASrvDriver
 				devices = (IBUnknownList)core.DeviceManager.LogicDeviceList;
 			}
 
-			for (int i = 0; i < devices.Count; i++) {
+			for (int i = 0; devices != null && i < devices.Count; i++) {
 				if((devices[i] as IBSubDevice).DRIVERID == Consts.DriverID) {
 					return devices[i] as IBSubDevice;
 				}

@@ -226,7 +226,7 @@ namespace OPCUASrvDriver
             // CLSID\{D662FCA9-ED9F-4DD5-9978-3282D3C98943}\Implemented Categories\{category GUID}.
             Guid catID = typeof(IBCustomDeviceClass).GUID;
             Guid OPCInfoGuid = typeof(OPCInfo).GUID;
-            Registry.ClassesRoot.CreateSubKey(@"CLSID\" + OPCInfoGuid.ToString("B") + @"\Implemented Categories\" + catID.ToString("B"));
+            Registry.ClassesRoot.CreateSubKey(@"CLSID\" + OPCInfoGuid.ToString("B") + @"\Implemented Categories\" + catID.ToString("B"))?.Close();
         }
 
         /// <summary>

@@ -169,7 +169,7 @@ namespace OPCUASrvDriver.Configuration
             var rsaKey = RSA.Create(2048);
             
             var request = new CertificateRequest(
-                new X500DistinguishedName("CN=" + ServicePrincipalName + " O=" + CompanyName),
+                new X500DistinguishedName("CN=" + ServicePrincipalName + ", O=" + CompanyName),
                 rsaKey,
                 HashAlgorithmName.SHA256,
                 RSASignaturePadding.Pkcs1);

@@ -280,9 +280,10 @@ namespace OPCUASrvDriver.OPC
         private void SetValueAndSendMonitoringMessage<T>(PropertyState prop, T value, DateTime timeStamap)
         {
             prop.Value = value;
-            var monitoringItem = MonitoredItems.Values.FirstOrDefault(n => ((MonitoredItem)n).NodeId == prop.NodeId);
-
-            monitoringItem?.QueueValue(new DataValue(new Variant(prop.Value)) { ServerTimestamp = timeStamap, SourceTimestamp = timeStamap}, ServiceResult.Good);
+            foreach (var monitoringItem in MonitoredItems.Values.Where(n => ((MonitoredItem)n).NodeId == prop.NodeId))
+            {
+                monitoringItem.QueueValue(new DataValue(new Variant(prop.Value)) { ServerTimestamp = timeStamap, SourceTimestamp = timeStamap}, ServiceResult.Good);
+            }
         }
 
         internal Task  ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage profile, DeviceEvent @event,
@@ -293,6 +294,11 @@ namespace OPCUASrvDriver.OPC
                 if (!_deviceNodesMap.TryGetValue(sdn, out var deviceNode))
                 {
                     NDebugCommon.LogEvent(LogEventType.Warning, DebugName, "Обнаружено событие от устройства, которое отсутствует в конфигурации сервера OPC");
+                    return;
+                }
+
+                if (deviceNode == null)
+                {
                     return;
                 }
                 

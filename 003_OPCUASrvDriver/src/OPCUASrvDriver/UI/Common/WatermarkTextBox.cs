@@ -24,6 +24,7 @@ namespace OPCUASrvDriver.UI.Common
         }
         private Color _watermarkColor = SystemColors.GrayText;
         private Color TextColor;
+        private bool _entered;
         public WatermarkTextBox()
         {
             // The normal text colour is captured once, at construction. A ForeColor change made
@@ -36,6 +37,7 @@ namespace OPCUASrvDriver.UI.Common
         protected override void OnLeave(EventArgs e)
         {
             base.OnLeave(e);
+            _entered = false;
             if (Text == null || Text.Length == 0)
             {
                 Text = _watermark;
@@ -45,7 +47,8 @@ namespace OPCUASrvDriver.UI.Common
         protected override void OnEnter(EventArgs e)
         {
             base.OnEnter(e);
-            if (Text != null && Text.Length != 0)
+            _entered = true;
+            if (Text == _watermark)
             {
                 ForeColor = TextColor;
                 Text = string.Empty;
@@ -55,9 +58,9 @@ namespace OPCUASrvDriver.UI.Common
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
-            // Emptying the text at any time, not only on leave, puts the watermark and its grey
-            // colour back.
-            if (Text == null || Text.Length == 0)
+            // Emptying the text while the box is not entered, not only on leave, puts the watermark
+            // and its grey colour back.
+            if (!_entered && (Text == null || Text.Length == 0))
             {
                 Text = _watermark;
                 ForeColor = _watermarkColor;

@@ -276,7 +276,9 @@ namespace OPCUASrvDriver.UI.ViewModel
                     // a certificate that was not stored.
                     MapCertificate();
                 }
+                password.Dispose();
             }
+            openFile.Dispose();
         }
 
         /// <summary>
@@ -315,6 +317,7 @@ namespace OPCUASrvDriver.UI.ViewModel
                 // "srv.der.der".
                 File.WriteAllBytes(saveFile.FileName + ".der", _certificate.Export(X509ContentType.Cert, Password));
             }
+            saveFile.Dispose();
         }
         public void GenerateCertificate()
         {
