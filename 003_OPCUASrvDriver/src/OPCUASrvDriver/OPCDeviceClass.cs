@@ -85,7 +85,7 @@ namespace OPCUASrvDriver
 		}
 
 		public void DestroyClient(int aPort, int aSocket) {
-			_netInstanseList.RemoveAll(netInst => (netInst as OPCNet)?.Port == aPort && (netInst as OPCNet)?.Socket == aSocket);
+			_netInstanseList.RemoveAll(netInst => netInst is OPCNet net && net.Port == aPort && net.Socket == aSocket);
 		}
 
 		public string GetNetActionListName(int aPort, int aSocket) {
