@@ -12,7 +12,7 @@ namespace OPCUASrvDriver.Tests
 {
     /// <summary>
     /// Starts behind the licence check of OPCDevice.InitializeOPC: the server as it creates it, on
-    /// the device's own ControlDeviceAsync and VerifyUser, handed to the device as its server.
+    /// the device's own ControlDeviceFromOpc and VerifyUser, handed to the device as its server.
     /// </summary>
     public class OpcUaServerTests : IDisposable
     {
@@ -27,7 +27,7 @@ namespace OPCUASrvDriver.Tests
             _server = new OpcUaServer(
                 48201,
                 48202,
-                TestHost.Method<Func<int, int, int, bool>>(_host.Device, "ControlDeviceAsync"),
+                TestHost.Method<Func<int, int, int, bool>>(_host.Device, "ControlDeviceFromOpc"),
                 TestHost.Method<Func<string, string, int>>(_host.Device, "VerifyUser"));
         }
 

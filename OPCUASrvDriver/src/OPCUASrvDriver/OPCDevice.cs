@@ -121,7 +121,7 @@ namespace OPCUASrvDriver
 
             if (_isEnabled && OPCHelper.GetThisDriverDevice(_core).IsLicensing) {
 
-				var server = new OpcUaServer(_portHttps, _portOpcTcp, ControlDeviceAsync, VerifyUser);
+				var server = new OpcUaServer(_portHttps, _portOpcTcp, ControlDeviceFromOpc, VerifyUser);
 				try {
 					this._serverInstance = server;
 					await server.StartAsync(_certificate, _password);
@@ -208,7 +208,7 @@ namespace OPCUASrvDriver
 			}
 		}
 
-		private bool ControlDeviceAsync(int sdn, int actionCode, int operatoreRole) {
+		private bool ControlDeviceFromOpc(int sdn, int actionCode, int operatorRole) {
 			var device = _core.DeviceManager.GetSubDeviceBySdn(sdn);
 
             if(device.DRIVERID == Consts.RestrictedDriverId) {

@@ -22,7 +22,7 @@ namespace OPCUASrvDriver
             "System.Runtime.CompilerServices.Unsafe"
         };
 
-        private List<IBNetDriver> _netInstanseList = new List<IBNetDriver>();
+        private List<IBNetDriver> _netInstanceList = new List<IBNetDriver>();
 		private IBCustomDevice _localInstance;
 
 		public int DRIVERID { get; set; } = Consts.DriverID;
@@ -61,7 +61,7 @@ namespace OPCUASrvDriver
 		public IBNetDriver CreateClient(int aPort, int aSocket) {
 			var res = new OPCNet();
 
-			_netInstanseList.Add(res);
+			_netInstanceList.Add(res);
 			res.CreateInit(aPort, aSocket, this);
 
 			return res;
@@ -70,7 +70,7 @@ namespace OPCUASrvDriver
 		public bool RemoteControlDevice(int aDevice, int aDevType, int aActionCode, string aUserName, TControlSource aAsource, string AParamValue) {
 
 			try {
-				_netInstanseList.ForEach((netInst) => netInst?.ControlDevice(aDevice, aDevType, aActionCode, aUserName, aAsource, AParamValue));
+				_netInstanceList.ForEach((netInst) => netInst?.ControlDevice(aDevice, aDevType, aActionCode, aUserName, aAsource, AParamValue));
 			}
 			catch {
 			}
@@ -85,7 +85,7 @@ namespace OPCUASrvDriver
 		}
 
 		public void DestroyClient(int aPort, int aSocket) {
-			_netInstanseList.RemoveAll(netInst => netInst is OPCNet net && net.Port == aPort && net.Socket == aSocket);
+			_netInstanceList.RemoveAll(netInst => netInst is OPCNet net && net.Port == aPort && net.Socket == aSocket);
 		}
 
 		public string GetNetActionListName(int aPort, int aSocket) {

@@ -171,12 +171,12 @@ namespace OPCUASrvDriver
 
                     if (res)
                     {
-                        var configurerFrom = new ConfigurerForm(new SettingsViewModel(new ConfigurationOpcUa(OPCHelper.GetThisDriverDevice(core)), (OwnerClass.Core as IBCore)));
+                        var configurerForm = new ConfigurerForm(new SettingsViewModel(new ConfigurationOpcUa(OPCHelper.GetThisDriverDevice(core)), (OwnerClass.Core as IBCore)));
                         // The dialog has no owner window on this separate thread. TopMost keeps it
                         // above other windows.
-                        configurerFrom.TopMost = true;
-                        configurerFrom.ShowDialog();                        
-                        configurerFrom.Dispose();
+                        configurerForm.TopMost = true;
+                        configurerForm.ShowDialog();                        
+                        configurerForm.Dispose();
                     }
                 }
                 finally

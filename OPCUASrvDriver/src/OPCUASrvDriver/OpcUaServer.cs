@@ -26,14 +26,14 @@ namespace OPCUASrvDriver
         internal class OpcUaReverseConnectServer : ReverseConnectServer
         {
             private readonly Func<string, string, int> _verifyUser;
-            private readonly Func<int, int, int, bool> _controlDeviceAsync;
+            private readonly Func<int, int, int, bool> _controlDevice;
 
             public BastionNodeManager BastionNodeManager { get; private set; }
 
-            public OpcUaReverseConnectServer(Func<string, string, int> verifyUser, Func<int, int, int, bool> controlDeviceAsync)
+            public OpcUaReverseConnectServer(Func<string, string, int> verifyUser, Func<int, int, int, bool> controlDevice)
             {
                 _verifyUser = verifyUser;
-                _controlDeviceAsync = controlDeviceAsync;
+                _controlDevice = controlDevice;
             }
 
             public void LoadDevices(TagsMode tagsMode, IBCore core, Dictionary<int, string> devTypeMap, CancellationToken token)
@@ -58,7 +58,7 @@ namespace OPCUASrvDriver
 
             protected override MasterNodeManager CreateMasterNodeManager(IServerInternal server, ApplicationConfiguration configuration)
             {
-                BastionNodeManager = new BastionNodeManager(server, configuration, _controlDeviceAsync);
+                BastionNodeManager = new BastionNodeManager(server, configuration, _controlDevice);
                 return new MasterNodeManager(server, configuration, null, BastionNodeManager);
             }
 
@@ -76,17 +76,17 @@ namespace OPCUASrvDriver
                 // unchanged.
                 if (args.NewIdentity is UserNameIdentityToken userNameToken)
                 {
-                    var userId = _verifyUser(userNameToken.UserName, userNameToken.DecryptedPassword);
+                    var roleId = _verifyUser(userNameToken.UserName, userNameToken.DecryptedPassword);
                     // A negative result rejects the login. Otherwise the value becomes the
                     // session's granted role; for example, 42 becomes NodeId "42" with a string
                     // identifier.
-                    if (userId >= 0)
+                    if (roleId >= 0)
                     {
                         args.Identity = new OperatorIdentity(userNameToken.UserName, userNameToken.DecryptedPassword)
                         {
                             GrantedRoleIds = new NodeIdCollection()
                                 {
-                                    new NodeId(userId.ToString())
+                                    new NodeId(roleId.ToString())
                                 }
                         };
                         return;
@@ -101,9 +101,9 @@ namespace OPCUASrvDriver
 
 
 
-            internal Task ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage profile, DeviceEvent @event, DeviceStateEntry state, string parameters, string additionalParameters)
+            internal Task ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage message, DeviceEvent @event, DeviceStateEntry state, string parameters, string additionalParameters)
             {
-                return BastionNodeManager.ApplyEventAsync(sdn, now, text, profile, @event, state, parameters, additionalParameters);
+                return BastionNodeManager.ApplyEventAsync(sdn, now, text, message, @event, state, parameters, additionalParameters);
             }
 
             internal Task ApplyStateAsync(int sdn, DateTime now, DeviceStateEntry state)
@@ -119,18 +119,18 @@ namespace OPCUASrvDriver
 
         private readonly int _portOpcTcp;
 
-        private readonly Func<int, int, int, bool> _controlDeviceAsync;
+        private readonly Func<int, int, int, bool> _controlDevice;
         private readonly Func<string, string, int> _verifyUser;
 
         private ApplicationInstance _applicationInstance;
         private OpcUaReverseConnectServer _serverOpc;
 
 
-        public OpcUaServer(int portHttps, int portOpcTcp, Func<int, int, int, bool> controlDeviceAsync, Func<string, string, int> verifyUser)
+        public OpcUaServer(int portHttps, int portOpcTcp, Func<int, int, int, bool> controlDevice, Func<string, string, int> verifyUser)
         {
             _portOpcTcp = portOpcTcp;
             _verifyUser = verifyUser;
-            _controlDeviceAsync = controlDeviceAsync;
+            _controlDevice = controlDevice;
         }
 
         public async Task StartAsync(byte[] rawCertificate, string password)
@@ -184,7 +184,7 @@ namespace OPCUASrvDriver
 
             config.ServerConfiguration.BaseAddresses.Add($"opc.tcp://localhost:{_portOpcTcp}/{Consts.OPCProgID}");
 
-            _serverOpc = new OpcUaReverseConnectServer(_verifyUser, _controlDeviceAsync);
+            _serverOpc = new OpcUaReverseConnectServer(_verifyUser, _controlDevice);
             await _applicationInstance.Start(_serverOpc);
         }
 
@@ -214,9 +214,9 @@ namespace OPCUASrvDriver
             _serverOpc.LoadDevices(tagsMode, core, devTypeMap, token);
         }
 
-        internal Task ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage profile, DeviceEvent @event, DeviceStateEntry state, string parameters, string additionalParameters)
+        internal Task ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage message, DeviceEvent @event, DeviceStateEntry state, string parameters, string additionalParameters)
         {
-            return _serverOpc.ApplyEventAsync(sdn, now, text, profile, @event, state, parameters, additionalParameters);
+            return _serverOpc.ApplyEventAsync(sdn, now, text, message, @event, state, parameters, additionalParameters);
         }
 
         internal Task ApplyStateAsync(int sdn, DateTime now, DeviceStateEntry state)

@@ -19,14 +19,14 @@ namespace OPCUASrvDriver.OPC
         private const string DebugName = "OPC Server node manager";
         private const int GroupDeviceTypeId = 43;
         private readonly ushort _namespaceIndex;
-        private readonly Func<int,int,int,bool> _controlDeviceAsync;
+        private readonly Func<int,int,int,bool> _controlDevice;
         private long _lastUsedId;
         private readonly Dictionary<int, DeviceState> _deviceNodesMap =  new Dictionary<int, DeviceState>();
 
-        public BastionNodeManager(IServerInternal server, ApplicationConfiguration configuration, Func<int, int, int, bool> controlDeviceAsync)
+        public BastionNodeManager(IServerInternal server, ApplicationConfiguration configuration, Func<int, int, int, bool> controlDevice)
             : base(server)
         {
-            _controlDeviceAsync = controlDeviceAsync;
+            _controlDevice = controlDevice;
             NamespaceUris = new List<string>
             {
                 $"http://alarm-systems.example/ikdua/",
@@ -66,7 +66,7 @@ namespace OPCUASrvDriver.OPC
 
                 int? sdn = device?.SDN?.Value;
                 
-                bool result = Task.Run( () => _controlDeviceAsync(sdn.GetValueOrDefault(), actionCode, roleId) ).Result;
+                bool result = Task.Run( () => _controlDevice(sdn.GetValueOrDefault(), actionCode, roleId) ).Result;
                 
                 return result ? ServiceResult.Good : new ServiceResult(StatusCodes.BadOutOfService);
             }
@@ -277,16 +277,16 @@ namespace OPCUASrvDriver.OPC
             return null;
         }
         
-        private void SetValueAndSendMonitoringMessage<T>(PropertyState prop, T value, DateTime timeStamap)
+        private void SetValueAndSendMonitoringMessage<T>(PropertyState prop, T value, DateTime timeStamp)
         {
             prop.Value = value;
             foreach (var monitoringItem in MonitoredItems.Values.Where(n => ((MonitoredItem)n).NodeId == prop.NodeId))
             {
-                monitoringItem.QueueValue(new DataValue(new Variant(prop.Value)) { ServerTimestamp = timeStamap, SourceTimestamp = timeStamap}, ServiceResult.Good);
+                monitoringItem.QueueValue(new DataValue(new Variant(prop.Value)) { ServerTimestamp = timeStamp, SourceTimestamp = timeStamp}, ServiceResult.Good);
             }
         }
 
-        internal Task  ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage profile, DeviceEvent @event,
+        internal Task  ApplyEventAsync(int sdn, DateTime now, string text, BastionMessage message, DeviceEvent @event,
                                        DeviceStateEntry state, string parameters, string additionalParameters)
         {
             return Task.Run(() =>
@@ -305,8 +305,8 @@ namespace OPCUASrvDriver.OPC
                 SetValueAndSendMonitoringMessage(deviceNode.MsgCode, @event.Code, now);
                 SetValueAndSendMonitoringMessage(deviceNode.MsgText, text, now);
                 SetValueAndSendMonitoringMessage(deviceNode.EventTime, @event.Time.ToLocalTime(), now);
-                SetValueAndSendMonitoringMessage(deviceNode.MsgType, profile.EventType, now);
-                SetValueAndSendMonitoringMessage(deviceNode.MsgPriority, profile.EventPriority, now);
+                SetValueAndSendMonitoringMessage(deviceNode.MsgType, message.EventType, now);
+                SetValueAndSendMonitoringMessage(deviceNode.MsgPriority, message.EventPriority, now);
                 SetValueAndSendMonitoringMessage(deviceNode.Params, parameters, now);
                 SetValueAndSendMonitoringMessage(deviceNode.AdditionalParams, additionalParameters, now);
 
