@@ -130,10 +130,10 @@ namespace OPCUASrvDriver.Configuration
 
             _portHttps = sp.ReadInt(Consts.TagRecord.PortHttps, 62563);
             _portOpcTcp = sp.ReadInt(Consts.TagRecord.PortOpcTcp, 62561);
-            _certificateOpcUaServer = Convert.FromBase64String(sp.ReadStr("OPC_UA_CERTIFICATE",string.Empty));
-            _treeMode = sp.ReadInt("OPC_TAG_TREE_MODE", 0) == 0 ? TagsMode.ByConnection : TagsMode.ByTypeDevices;
-            _password = sp.ReadStr("OPC_UA_PASSWORDCERTIFICATE", string.Empty);
-            _isEnabled = sp.ReadBool("OPC_UA_IS_ENABLED",false);
+            _certificateOpcUaServer = Convert.FromBase64String(sp.ReadStr(Consts.TagRecord.CertificateOpcUa,string.Empty));
+            _treeMode = sp.ReadInt(Consts.TagRecord.TreeMode, (int)TagsMode.ByConnection) == (int)TagsMode.ByConnection ? TagsMode.ByConnection : TagsMode.ByTypeDevices;
+            _password = sp.ReadStr(Consts.TagRecord.PasswordCertificate, string.Empty);
+            _isEnabled = sp.ReadBool(Consts.TagRecord.IsEnabled,false);
         }
         
         /// <summary>
@@ -143,13 +143,12 @@ namespace OPCUASrvDriver.Configuration
         {
             var sp = _drvSubDevice.SpecificParams as IBSpecificParams;
 
-            sp.WriteInt("OPC_UA_PORTHTTPS", _portHttps);
-            sp.WriteInt("OPC_UA_PORTOPCTCP", _portOpcTcp);
-           var arrString = Convert.ToBase64String(_certificateOpcUaServer);
-            sp.WriteStr("OPC_UA_CERTIFICATE", arrString);
-            sp.WriteInt("OPC_TAG_TREE_MODE", (int)_treeMode);
-            sp.WriteStr("OPC_UA_PASSWORDCERTIFICATE", _password);
-            sp.WriteBool("OPC_UA_IS_ENABLED", _isEnabled);
+            sp.WriteInt(Consts.TagRecord.PortHttps, _portHttps);
+            sp.WriteInt(Consts.TagRecord.PortOpcTcp, _portOpcTcp);
+            sp.WriteStr(Consts.TagRecord.CertificateOpcUa, Convert.ToBase64String(_certificateOpcUaServer));
+            sp.WriteInt(Consts.TagRecord.TreeMode, (int)_treeMode);
+            sp.WriteStr(Consts.TagRecord.PasswordCertificate, _password);
+            sp.WriteBool(Consts.TagRecord.IsEnabled, _isEnabled);
             
             HasChanges = false;
         }
