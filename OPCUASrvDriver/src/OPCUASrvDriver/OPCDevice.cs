@@ -1,7 +1,6 @@
 using TelnoLio.Addons.NDebug.Common;
 using TelnoLio.Bastion.IKDv2;
 using Jaldevan.Bastion.Com;
-using OPCUASrvDriver;
 using System;
 using System.Linq;
 using System.Threading;
@@ -70,7 +69,7 @@ namespace OPCUASrvDriver
 
                 var portHttps = sp.ReadInt(Consts.TagRecord.PortHttps, 62563);
 				var portOpcTcp = sp.ReadInt(Consts.TagRecord.PortOpcTcp, 62561);
-				var treeMode = (TagsMode)(sp.ReadInt(Consts.TagRecord.TreeMode, (int)TagsMode.ByConnection) == (int)TagsMode.ByConnection ? TagsMode.ByConnection : TagsMode.ByTypeDevices);
+				var treeMode = sp.ReadInt(Consts.TagRecord.TreeMode, (int)TagsMode.ByConnection) == (int)TagsMode.ByConnection ? TagsMode.ByConnection : TagsMode.ByTypeDevices;
 				var cert = Convert.FromBase64String(sp.ReadStr(Consts.TagRecord.CertificateOpcUa, string.Empty));
 				var password = sp.ReadStr(Consts.TagRecord.PasswordCertificate, string.Empty);
 				var isEnabled = sp.ReadBool(Consts.TagRecord.IsEnabled, false);
@@ -136,12 +135,12 @@ namespace OPCUASrvDriver
 					NDebugCommon.OutputDebugEvent(NDebugColor.Green, $"OPC сервер запущен (порт: {_portOpcTcp}, режим: {this._tagsMode})", Consts.DriverCirillicName);
 				}
 				catch (System.ServiceModel.AddressAlreadyInUseException) {
-					NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, $"Ошибка запуска сервера: Используемый порт или порты заняты другими устройствами.");
+					NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, "Ошибка запуска сервера: Используемый порт или порты заняты другими устройствами.");
 					try { server.Stop(); } catch { }
 					Interlocked.CompareExchange(ref this._serverInstance, null, server);
 				}
 				catch (Exception ex) {
-					NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, $"Ошибка инициализации OPC-сервера: " + ex.Message);
+					NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, "Ошибка инициализации OPC-сервера: " + ex.Message);
 					try { server.Stop(); } catch { }
 					Interlocked.CompareExchange(ref this._serverInstance, null, server);
 				}
@@ -157,10 +156,10 @@ namespace OPCUASrvDriver
 					this._doneToken = new CancellationTokenSource();
 					this._serverInstance.Stop();
 					this._serverInstance = null;
-					NDebugCommon.LogEvent(LogEventType.Message, Consts.DriverCirillicName, $"OPC UA сервер остановлен");
+					NDebugCommon.LogEvent(LogEventType.Message, Consts.DriverCirillicName, "OPC UA сервер остановлен");
 				}
 			} catch (Exception ex) {
-				NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, $"Ошибка выгрузки OPC-сервера: " + ex.Message);
+				NDebugCommon.LogEvent(LogEventType.Alert, Consts.DriverCirillicName, "Ошибка выгрузки OPC-сервера: " + ex.Message);
 			}
 		}
 
@@ -171,7 +170,7 @@ namespace OPCUASrvDriver
 				}
 
 				if (!this._serverInstance.CheckIfDeviceExists(msg.SDN)) {
-					NDebugCommon.OutputDebugEvent(NDebugColor.Green, $"Обнаружено изменение конфигурации устройств, перезагрузка OPC сервера ...", Consts.DriverCirillicName);
+					NDebugCommon.OutputDebugEvent(NDebugColor.Green, "Обнаружено изменение конфигурации устройств, перезагрузка OPC сервера ...", Consts.DriverCirillicName);
 
 					lock (_opcLocker) {
 						InitializeOPC();

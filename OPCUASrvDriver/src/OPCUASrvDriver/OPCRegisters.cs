@@ -123,11 +123,9 @@ namespace OPCUASrvDriver
             // A named mutex keyed on the ProgID allows only one configuration dialog at a time,
             // across processes as well. A repeated click finds it already owned and returns
             // without doing anything.
-            Mutex m;
-            bool aIsFirst = false;
-            m = new Mutex(true, Consts.OPCProgID, out aIsFirst);
+            var m = new Mutex(true, Consts.OPCProgID, out var isFirst);
             
-            if (!aIsFirst)
+            if (!isFirst)
             {
                 m.Close();
                 return;
@@ -149,7 +147,7 @@ namespace OPCUASrvDriver
                     if (!(OwnerClass.Core as IBCore).DBManager.IsDBConnected)
                     {
                         MessageBox.Show(
-                            $"Эта функция недоступна при отсутствии связи с базой данных.",
+                            "Эта функция недоступна при отсутствии связи с базой данных.",
                             "Внимание",
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Error);

@@ -204,7 +204,7 @@ namespace OPCUASrvDriver
             }
             catch (Exception ex)
             {
-                NDebugCommon.LogEvent(LogEventType.Error, $"Driver OPC UA", $"Ошибка остановки сервера OPC: {ex.Message}");
+                NDebugCommon.LogEvent(LogEventType.Error, "Driver OPC UA", $"Ошибка остановки сервера OPC: {ex.Message}");
             }
         }
 

@@ -98,9 +98,7 @@ namespace TelnoLio.EventsAndCommandsHelp.Xml.Model
             var ret = new DeviceTypeExtended();
             // A missing id attribute throws, and a non-numeric one throws FormatException.
             ret.Id = int.Parse(deviceInfo.Attribute("id").Value);
-            string devName = "";
-            // TryGetValue overwrites devName, so its initial value is never used.
-            if (DeviceNamesDict.TryGetValue(ret.Id, out devName)) {
+            if (DeviceNamesDict.TryGetValue(ret.Id, out var devName)) {
                 ret.Name = devName;
             }
 

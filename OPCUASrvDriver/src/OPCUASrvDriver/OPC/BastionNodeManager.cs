@@ -29,8 +29,8 @@ namespace OPCUASrvDriver.OPC
             _controlDevice = controlDevice;
             NamespaceUris = new List<string>
             {
-                $"http://alarm-systems.example/ikdua/",
-                $"http://alarm-systems.example/ikdua//Instance"
+                "http://alarm-systems.example/ikdua/",
+                "http://alarm-systems.example/ikdua//Instance"
             };
 
             _namespaceIndex = Server.NamespaceUris.GetIndexOrAppend(NamespaceUris.ElementAt(1));
@@ -45,7 +45,6 @@ namespace OPCUASrvDriver.OPC
             lock (Lock)
             {
                 base.CreateAddressSpace(externalReferences);
-                var systemContext = SystemContext;
             }
         }
 
